@@ -78,6 +78,7 @@ public class JobTests {
         string on = Host.Lock(true);
         Assert.Contains("Stay stinky forever: ON", on);
         Assert.Contains("| Dirtiness: 60%  (locked)", on);
+        Assert.Contains("StayStinkyForever = True", File.ReadAllText("BepInEx/config/getstinky.cfg"));
         Host.Frame();   // the next frame records the floor
         player.dirtyness = 40f;
         Assert.Contains("| Dirtiness: 60%", Host.Frame());
