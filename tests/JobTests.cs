@@ -107,6 +107,7 @@ public class JobTests {
         Assert.Contains("MenuKey = F6", saved);
         File.WriteAllText(config, saved.Replace("MenuKey = F6", "MenuKey = F7"));
         Assert.Contains("+ Get Stinky  (F7 to close)", RunExample(folder, "key F7"));
+        Directory.Delete(folder, true);
     }
 
     static string RunExample(string folder, string input) {
