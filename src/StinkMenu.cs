@@ -5,7 +5,6 @@
  * window through Draw and moves the blocker over it. held and heldBody are shared by LateUpdate,
  * SetDirt and the toggle in Draw, and each of them can reset the floor.
  */
-using BepInEx.Configuration;
 using UnityEngine;
 using UnityEngine.UI;
 
