@@ -11,6 +11,7 @@ using BepInEx.Configuration;
 using BepInEx.Logging;
 using HarmonyLib;
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace GetStinky {
@@ -141,17 +142,17 @@ namespace GetStinky {
 
     static class Patches {
         // Locale.GetCharacter(string, int): the dirty keys get this mod's lines for that character.
-        public static void LinesPostfix(string str, int chr, ref System.Collections.Generic.List<string> __result) {
+        public static void LinesPostfix(string str, int chr, ref List<string> __result) {
             string[] l = Lines.For(str, chr);
             // A new list on each call, so callers that change the result never touch the arrays in
             // Lines.
-            if (l != null) __result = new System.Collections.Generic.List<string>(l);
+            if (l != null) __result = new List<string>(l);
         }
         // Same, for the player's own character.
-        public static void LinesPlayerPostfix(string str, ref System.Collections.Generic.List<string> __result) {
+        public static void LinesPlayerPostfix(string str, ref List<string> __result) {
             // This overload has no character index, so the player's own is used.
             string[] l = Lines.For(str, Lines.PlayerChar());
-            if (l != null) __result = new System.Collections.Generic.List<string>(l);
+            if (l != null) __result = new List<string>(l);
         }
         // Same thing, but picks out one single specific line by its number.
         public static void LineIndexPostfix(string str, int chr, int index, ref string __result) {
